@@ -102,7 +102,7 @@ public partial class CaravanStack : MonoBehaviour, IDropTarget, IDragContainer
     /// </summary>
     public bool CanAddToCaravan(CaravanCard card)
     {
-        if (card.Picture != PictureCards.Number)
+        if (card.Picture != PictureCards.None)
         {
             return false;
         }
@@ -149,7 +149,7 @@ public partial class CaravanStack : MonoBehaviour, IDropTarget, IDragContainer
     {
         // Picture cards only attach while the game is Started. A Queen also needs a set direction
         // and must go on the stack's last card.
-        return (((card.Picture != PictureCards.Number) && (Player.Game.State == CaravanGame.GameState.Started)) && ((card.Picture != PictureCards.Queen) || ((m_direction != StackDirection.None) && (stackCard == m_lastCard))));
+        return (((card.Picture != PictureCards.None) && (Player.Game.State == CaravanGame.GameState.Started)) && ((card.Picture != PictureCards.Queen) || ((m_direction != StackDirection.None) && (stackCard == m_lastCard))));
     }
 
     public void AddToCaravan(CaravanCard card, float flyTime)

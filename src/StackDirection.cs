@@ -1,0 +1,7 @@
+// The way the numbers of a caravan run.
+public enum StackDirection
+{
+    None,
+    Ascending,
+    Descending
+}

@@ -1,0 +1,107 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in is static: one test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// One test's run of the game, as the host starts it: fresh data folders (CARAVAN_DATA,
+// CARAVAN_PLAY_GAMES), the host's scenes, booted until the deck builder is open.
+public sealed class World : IDisposable
+{
+    static bool registered;
+    public readonly string Folder;
+
+    public World(bool boot = true)
+    {
+        Folder = Path.Combine(Path.GetTempPath(), "caravan-test-" + Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable("CARAVAN_DATA", Path.Combine(Folder, "data"));
+        Environment.SetEnvironmentVariable("CARAVAN_PLAY_GAMES", Path.Combine(Folder, "playgames"));
+        if (boot) Boot();
+    }
+
+    // Starts the program (again) on this world's data folders.
+    public void Boot()
+    {
+        Engine.Reset();
+        if (!registered) { Scenes.Register(); registered = true; }
+        Application.LoadLevel(0);
+        Until(() => Controller != null && Controller.GameScreen == GameScreens.DeckBuilder && Find<DeckBuilder>() != null);
+        Engine.Frame();
+    }
+
+    public void Dispose()
+    {
+        Engine.Reset();
+        try { Directory.Delete(Folder, true); } catch (Exception) { }
+    }
+
+    public static GameController Controller => GameController.Instance;
+
+    public static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
+
+    // Runs frames until done holds; fails after the given simulated seconds.
+    public static void Until(Func<bool> done, float seconds = 60)
+    {
+        for (float t = 0; !done(); t += 1f / 30)
+        {
+            if (t > seconds) throw new TimeoutException("the game did not get there in " + seconds + " s");
+            Engine.Frame();
+        }
+    }
+
+    // Opens the table for a single-player level through the controller (the campaign's path) and
+    // waits for the deal to finish.
+    public static CaravanGame Table(int level = 0)
+    {
+        Controller.PlayCaravanLevel(level, null, "Computer");
+        CaravanGame game = null;
+        Until(() => (game = Find<CaravanGame>()) != null && game.State == CaravanGame.GameState.Initial
+            && game.Player.Hand.CardCount == 8 && game.Opponent.Hand.CardCount == 8);
+        return game;
+    }
+
+    // Card codes in short: "7H", "AS", "10D", "KC", "*" (joker), "*alt"; anything with '-' is a full code.
+    public static string Code(string s, string deck = "blue")
+    {
+        if (s.Contains('-')) return s;
+        if (s.StartsWith("*")) return deck + "-joker" + (s.Length > 1 ? "-alt" : "");
+        string rank = s.Substring(0, s.Length - 1);
+        rank = rank == "A" ? "ace" : rank == "J" ? "jack" : rank == "Q" ? "queen" : rank == "K" ? "king" : rank;
+        string suit = s.Substring(s.Length - 1) switch { "H" => "hearts", "C" => "clubs", "D" => "diamonds", _ => "spades" };
+        return deck + "-" + rank + "-" + suit;
+    }
+
+    public static CaravanCard Card(CaravanPlayer owner, string s) =>
+        owner.Deck.CreateCard(PlayingCard.CardDefFromCode(Code(s)));
+
+    // Lays cards on a caravan with its own methods: "4C+KH+QS" is a 4 with a king and a queen on it.
+    public static CaravanCard[] Lay(CaravanStack stack, params string[] cards)
+    {
+        return cards.Select(s =>
+        {
+            string[] parts = s.Split('+');
+            var card = Card(stack.Player, parts[0]);
+            stack.AddToCaravan(card, 0);
+            foreach (var p in parts.Skip(1)) stack.AddToCard(card, Card(stack.Player, p), 0);
+            return card;
+        }).ToArray();
+    }
+
+    // Replaces a hand with these cards (the old ones go at the end of the frame).
+    public static CaravanCard[] Hand(CaravanPlayer player, params string[] cards)
+    {
+        var list = cards.Select(s => Card(player, s)).ToList();
+        player.Hand.Load(list);
+        Engine.Frame();
+        return list.ToArray();
+    }
+
+    public static string Tags(CaravanCard[] cards) => string.Join(",", cards.Select(c => c.Definition.Tag));
+
+    // A caravan as text: its score, then each card with the cards attached to it.
+    public static string Lane(CaravanStack s) => s.Score + ":" + string.Join(",",
+        s.GetCards().Select(c => c.Definition.Tag + string.Concat(c.GetCards().Select(x => "+" + x.Definition.Tag))));
+}
