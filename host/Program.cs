@@ -94,7 +94,8 @@ public static class Commands
                 case "pinch": Engine.Pinch(F(w[1])); return true;
                 case "key":
                     Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true));
-                    Tick();
+                    Tick(); // the key's frame
+                    Tick(); // and the Start of what it showed
                     return true;
                 case "wait": Wait(F(w[1])); return true;
             }

@@ -4,8 +4,8 @@ using UnityEngine.EventSystems;
 // Scene 2, the Caravan table, as Unity's scene file would hold it. Cards are 1 x 1.4 units; the
 // orthographic size 7 shows 24.9 x 14 units (51.4 pixels a unit). From the bottom up: the
 // player's hand, the player's three caravans growing down from the middle line, the opponent's
-// three growing up from it, the opponent's hand at the top. The opponent's side is turned half
-// round, facing the other way. Decks on the left, the discard pile and the opponent on the right.
+// three growing up from it (turned half round, facing the other way), the opponent's hand at the
+// top. The decks on the left; the discard pile and the opponent's picture and name on the right.
 public static partial class Scenes
 {
     static readonly Vector3 CardSize = new Vector3(1f, 1.4f, 0.02f);
@@ -59,25 +59,27 @@ public static partial class Scenes
         var player = Go(name, parent).AddComponent<CaravanPlayer>();
         Transform root = player.transform;
         player.Game = game;
-        var turn = side < 0 ? Quaternion.identity : Quaternion.Euler(0f, 0f, 180f);
 
         var deck = Go(name + " Deck", root).AddComponent<CaravanDeck>();
         deck.Player = player;
         deck.CardPrefab = prefab;
         deck.transform.position = new Vector3(-10.5f, 5.2f * side, 0f);
+        // The deck shows the back of its top card (a card turned round y).
         var top = Go(name + " TopCard", deck.transform);
+        top.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
         top.AddComponent<MeshRenderer>();
         deck.TopCard = top.AddComponent<Card>();
         deck.CountText = TableText(name + " DeckCount", deck.transform, new Vector3(-9.2f, 5.2f * side, 0f), "0");
         player.Deck = deck;
 
-        // A flat fan: later cards to the right and on top, 1.1 units apart.
+        // A flat fan, 1.1 units apart. The opponent's is turned round x: its arc bends the other
+        // way and its cards show their backs until they are played.
         var hand = Go(name + " Hand", root).AddComponent<CaravanHand>();
         hand.Player = player;
         hand.CardSpacing = 1.1f;
         hand.HandRadius = 30f;
         hand.transform.position = new Vector3(0f, 5.6f * side, 0f);
-        hand.transform.rotation = turn;
+        hand.transform.rotation = side < 0 ? Quaternion.identity : Quaternion.Euler(180f, 0f, 0f);
         player.Hand = hand;
 
         // Each caravan starts at the middle line and grows away from it, 0.8 units a card. Its
@@ -88,7 +90,7 @@ public static partial class Scenes
             var stack = Go(name + " Caravan" + (i + 1), root).AddComponent<CaravanStack>();
             stack.Player = player;
             stack.transform.position = new Vector3(4.5f * (i - 1), 0.9f * side, 0f);
-            stack.transform.rotation = turn;
+            stack.transform.rotation = Quaternion.Euler(0f, 0f, side < 0 ? 0f : 180f);
             TableSurface(stack.gameObject, "caravan", stack.transform.position, new Vector3(1.2f, 4.8f, 0.02f), new Vector3(0f, -1.6f, 0.5f));
             stack.ScoreText = TableText(name + " Score" + (i + 1), root, new Vector3(4.5f * (i - 1) - 1.2f, 0.9f * side, 0f), "0");
             player.Caravans[i] = stack;

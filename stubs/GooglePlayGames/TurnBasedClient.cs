@@ -139,7 +139,7 @@ namespace GooglePlayGames
 
         public void DeclineInvitation(string invitationId)
         {
-            Change(invitationId, null, "declined the invitation to", (m, self) => {
+            Change(invitationId, null, "declined the invitation", (m, self) => {
                 if (!IsInvitation(m, self.Player))
                     return false;
                 self.Status = ParticipantStatus.Declined;
@@ -152,7 +152,7 @@ namespace GooglePlayGames
         // automatch slot, or with no free slot to the next participant still in.
         public void TakeTurn(TurnBasedMatch match, byte[] data, string pendingParticipantId, Action<bool> callback)
         {
-            Change(match.MatchId, callback, "took a turn in", (m, self) => {
+            Change(match.MatchId, callback, "took a turn", (m, self) => {
                 if (m.Status != MatchStatus.Active || m.Pending != self.Id)
                     return false;
                 ParticipantRecord next = null;
@@ -201,7 +201,7 @@ namespace GooglePlayGames
 
         public void AcknowledgeFinished(TurnBasedMatch match, Action<bool> callback)
         {
-            Change(match.MatchId, callback, "acknowledged the end of", (m, self) => {
+            Change(match.MatchId, callback, "acknowledged the end", (m, self) => {
                 if (m.Status != MatchStatus.Complete)
                     return false;
                 if (self.Status == ParticipantStatus.Joined)
@@ -250,7 +250,7 @@ namespace GooglePlayGames
                     if (done)
                         PlayGamesStore.Save(m);
                 }
-            PlayGamesPlatform.Log(me + (done ? " " : " was refused: ") + what + " match " + matchId);
+            PlayGamesPlatform.Log(me + (done ? " " : " was refused: ") + what + ", match " + matchId);
             if (callback != null)
                 callback(done);
         }

@@ -52,8 +52,6 @@ namespace UnityEngine
         public static string version => "1.0";
         public static string unityVersion => "5.2.0f3";
         public static RuntimePlatform platform => RuntimePlatform.Android;
-        public static bool isMobilePlatform => true;
-        public static bool isEditor => false;
         public static SystemLanguage systemLanguage => SystemLanguage.English;
     }
 
@@ -66,11 +64,8 @@ namespace UnityEngine
             Application.Raise(text, new System.Diagnostics.StackTrace(2, false).ToString(), type);
         }
         public static void Log(object message) => Write(message, LogType.Log);
-        public static void Log(object message, Object context) => Write(message, LogType.Log);
         public static void LogWarning(object message) => Write(message, LogType.Warning);
-        public static void LogWarning(object message, Object context) => Write(message, LogType.Warning);
         public static void LogError(object message) => Write(message, LogType.Error);
-        public static void LogError(object message, Object context) => Write(message, LogType.Error);
         public static void LogException(Exception e)
         {
             string condition = e.GetType().Name + ": " + e.Message;

@@ -46,16 +46,10 @@ namespace UnityEngine
             var m = GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
             return Engine.StartRoutine(this, (IEnumerator)m.Invoke(this, null), methodName);
         }
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            var m = GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-            return Engine.StartRoutine(this, (IEnumerator)m.Invoke(this, new[] { value }), methodName);
-        }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
         public void StopCoroutine(IEnumerator routine) { foreach (var c in routines.ToArray()) if (c.Runs(routine)) c.Stop(); }
         public void StopCoroutine(string methodName) { foreach (var c in routines.ToArray()) if (c.method == methodName) c.Stop(); }
         public void StopAllCoroutines() { foreach (var c in routines.ToArray()) c.Stop(); }
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class YieldInstruction { }

@@ -13,7 +13,8 @@ namespace UnityEngine
     {
         // Presses the first active object of that name that takes the press: pointer down, up and
         // click go to its enabled handlers (a Button invokes onClick, a Toggle flips isOn; a control
-        // that is not interactable, or under a CanvasGroup that blocks raycasts, takes nothing).
+        // that is not interactable, or under a CanvasGroup with interactable or blocksRaycasts off, takes
+        // nothing; an exception in a handler is logged, as Unity's event system does).
         // Else the next OnGUI pass gets the press for a GUILayout.Button with that label.
         // Runs one Frame either way; true when something took the press.
         public static bool Click(string name)

@@ -384,8 +384,7 @@ namespace UnityEngine
             foreach (Coroutine co in routines.ToArray())
                 if (!co.done && co.endOfFrame && co.frame <= Time.frameCount) { co.endOfFrame = false; Step(co); }
 
-            foreach (var d in destroys.ToArray())
-                if (d.Value <= Time.time + 1e-4f) { destroys.Remove(d); DestroyNow(d.Key); }
+            FlushDestroys();
 
             if (quit && !quitSent)
             {
@@ -395,6 +394,12 @@ namespace UnityEngine
                 PlayerPrefs.Save();
             }
             if (pendingLevel >= 0) LoadNow();
+        }
+
+        static void FlushDestroys()
+        {
+            foreach (var d in destroys.ToArray())
+                if (d.Value <= Time.time + 1e-4f) { destroys.Remove(d); DestroyNow(d.Key); }
         }
 
         public static void Advance(float seconds, float step = 1f / 30f)
@@ -417,6 +422,7 @@ namespace UnityEngine
             loadedLevel = index;
             loadedLevelName = scene.Key;
             Build(scene.Value);
+            FlushDestroys(); // what destroyed itself in Awake is gone before any Start, as in Unity
         }
 
         // Runs a scene's build action; Awake and then OnEnable of what it added follow when it returns.

@@ -65,12 +65,6 @@ namespace UnityEngine
                 if (type.IsInstanceOfType(c) && !c.destroyed) return c;
             return null;
         }
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in components)
-                if (c.GetType().Name == type && !c.destroyed) return c;
-            return null;
-        }
         public T[] GetComponents<T>()
         {
             var list = new List<T>();
@@ -78,7 +72,6 @@ namespace UnityEngine
                 if (c is T t && !c.destroyed) list.Add(t);
             return list.ToArray();
         }
-        public Component[] GetComponents(Type type) => Array.ConvertAll(Collect(type, false, false), o => (Component)o);
 
         internal object[] Collect(Type type, bool children, bool includeInactive)
         {
@@ -114,13 +107,6 @@ namespace UnityEngine
                     Component c = t.gameObject.GetComponent(type);
                     if (c != null) return c;
                 }
-            return null;
-        }
-
-        public static GameObject Find(string name)
-        {
-            foreach (GameObject go in Engine.AllObjects())
-                if (go.name == name && go.activeInHierarchy) return go;
             return null;
         }
     }

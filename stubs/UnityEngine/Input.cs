@@ -21,7 +21,6 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
         public static int touchCount => current.Length;
         public static Touch GetTouch(int index) => current[index];
-        public static Touch[] touches => (Touch[])current.Clone();
 
         internal static void Apply()
         {
@@ -57,8 +56,6 @@ namespace UnityEngine
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
     }
 
     public enum KeyCode

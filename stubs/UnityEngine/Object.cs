@@ -27,7 +27,6 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original) => Engine.Instantiate(original, null, null, null);
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Engine.Instantiate(original, position, rotation, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Engine.Instantiate(original, position, rotation, parent);
         public static Object Instantiate(Object original, Transform parent) => Engine.Instantiate(original, null, null, parent);
         public static T Instantiate<T>(T original) where T : Object => (T)Engine.Instantiate(original, null, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Engine.Instantiate(original, position, rotation, null);
@@ -44,13 +43,6 @@ namespace UnityEngine
                 }
             return null;
         }
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            var all = new System.Collections.Generic.List<T>();
-            foreach (GameObject go in Engine.AllObjects())
-                if (go.activeInHierarchy) all.AddRange(go.GetComponents<T>());
-            return all.ToArray();
-        }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -63,10 +55,4 @@ namespace UnityEngine
     }
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string t) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string h) { } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string m) { } }
 }

@@ -71,7 +71,6 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         readonly byte[] data;
-        public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text); }
         internal TextAsset(string name, byte[] bytes) { this.name = name; data = bytes; }
         public byte[] bytes => data;
         public string text => new StreamReader(new MemoryStream(data), Encoding.UTF8, true).ReadToEnd();
