@@ -63,7 +63,7 @@ namespace UnityEngine
         // The screen as text, one line a thing. "ui:" the active controls and texts in hierarchy
         // order, indented under the listed objects above them, then the OnGUI controls of the last
         // pass; "world:" each active renderer or TextMesh in front of Camera.main and on screen, with
-        // its screen point and material name (a texture in brackets) or text.
+        // its screen point and material name (a texture in brackets), "(back)" when turned away, or text.
         public static string ScreenText()
         {
             var ui = new StringBuilder();
@@ -119,6 +119,7 @@ namespace UnityEngine
             if (p.z <= 0 || p.x < 0 || p.y < 0 || p.x > Screen.width || p.y > Screen.height) return null;
             string what;
             if (tm != null) what = "\"" + OneLine(tm.text) + "\"" + Tint(tm.color);
+            else if (Vector3.Dot(go.transform.forward, cam.transform.forward) < 0) what = "(back)";
             else
             {
                 Material m = r.sharedMaterial;
