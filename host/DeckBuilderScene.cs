@@ -12,6 +12,7 @@ public static partial class Scenes
         var cam = Cam("Main Camera", null);
         cam.gameObject.tag = "MainCamera";
         cam.orthographicSize = 4f;
+        cam.gameObject.AddComponent<UIScreenCapture>();
         // A pinch of 100 pixels zooms by one unit of orthographic size.
         cam.gameObject.AddComponent<PinchZoom>().orthoZoomSpeed = 0.01f;
 

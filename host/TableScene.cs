@@ -15,6 +15,7 @@ public static partial class Scenes
         var cam = Cam("Main Camera", null);
         cam.gameObject.tag = "MainCamera";
         cam.orthographicSize = 7f;
+        cam.gameObject.AddComponent<UIScreenCapture>();
         Go("EventSystem", null).AddComponent<EventSystem>();
 
         var game = Go("CaravanGame", null).AddComponent<CaravanGame>();
