@@ -1134,10 +1134,9 @@ public class CaravanPlayer : MonoBehaviour
         });
 
 
-        // targets is never empty when a joker is in hand only if some stack holds a card; with all
-        // six stacks empty, targets[0] would throw. Count above zero means at least one opponent
-        // card would be removed and none of ours would.
-        if (targets[0].Count > 0)
+        // targets is empty when all six stacks are empty. Count above zero means at least one
+        // opponent card would be removed and none of ours would.
+        if (targets.Count > 0 && targets[0].Count > 0)
         {
             targetCaravan = targets[0].Caravan;
             return targets[0].Card;

@@ -108,19 +108,17 @@ public class AITests
         using var w = new World();
         var game = Started();
         var ai = game.Opponent;
-        var hand = Hand(ai, "KH", "JC", "QD");
+        var hand = Hand(ai, "KH", "JC", "QD", "*");   // every caravan empty: no target for any of them
         ai.AITurn();
         Assert.Equal(Move.DiscardCard, game.LastMove.Move);
         Assert.Equal(Code("QD"), game.LastMove.Card);
         Assert.True(hand[2].transform.parent == null);
-        Assert.Equal(3, ai.Hand.GetCards().Length);
+        Assert.Equal(4, ai.Hand.GetCards().Length);
     }
 
-    // Per level group: the deck's size, its cards of value 0 (pictures and jokers), the sum of its
-    // values and how many of the eight decks it draws from.
+    // Per level group (Easy and Boss are in the job tests): the deck's size, its cards of value 0
+    // (pictures and jokers), the sum of its values and how many of the eight decks it draws from.
     [Theory]
-    [InlineData(0, 36, 0, 216, 1)]
-    [InlineData(2, 41, 1, 220, 1)]
     [InlineData(6, 45, 5, 220, 1)]
     [InlineData(16, 50, 14, 180, 1)]
     [InlineData(22, 35, 15, 60, 2)]

@@ -85,7 +85,9 @@ public class ControllerTests
         Assert.Equal(10, stages.Length);
         Assert.Equal(new[] { "11110000", "11000110", "00000001" }, stages.Take(3).Select(Shown));
         Assert.Same(stages[1].transform, Controller.Campaign.transform.Cast<Transform>().Last());
-        StoreInventory.GiveItem(StoreProducts.SPLevel_CURRENCY.ItemId, 3);   // stage 3, its first level
+        StoreInventory.GiveItem(StoreProducts.SPLevel_CURRENCY.ItemId, 1);   // its third level
+        Assert.Equal("11100010", Shown(stages[1]));
+        StoreInventory.GiveItem(StoreProducts.SPLevel_CURRENCY.ItemId, 2);   // stage 3, its first level
         Assert.Equal(new[] { "11110000", "10001110", "00000001" }, stages.Skip(1).Take(3).Select(Shown));
         Assert.Same(stages[2].transform, Controller.Campaign.transform.Cast<Transform>().Last());
     }

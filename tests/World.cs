@@ -32,9 +32,19 @@ public sealed class World : IDisposable
         Engine.Frame();
     }
 
+    // Starts the program as another Play Games player (CARAVAN_PLAYER) with its own data folder: two
+    // players of one match take turns in this process.
+    public void SignInAs(string player)
+    {
+        Environment.SetEnvironmentVariable("CARAVAN_PLAYER", player);
+        Environment.SetEnvironmentVariable("CARAVAN_DATA", Path.Combine(Folder, "data-" + player));
+        Boot();
+    }
+
     public void Dispose()
     {
         Engine.Reset();
+        Environment.SetEnvironmentVariable("CARAVAN_PLAYER", null);
         try { Directory.Delete(Folder, true); } catch (Exception) { }
     }
 
