@@ -429,17 +429,20 @@ public class JobTests
     {
         using var w = new World();
         var log = Listen();
-        for (int game = 0; game < 3; game++)
+        int AdsAfterAGame()
         {
-            if (game == 2) StoreInventory.CompleteMarketPurchase(NoAdsId);
-            var table = Table();
-            table.State = State.Started;
-            table.Opponent.Hand.Clear();
-            table.UpdateGameState();
-            Assert.Equal(State.PlayerWins, table.State);
+            var game = Table();
+            game.State = State.Started;
+            game.Opponent.Hand.Clear();   // the computer has run out of cards
+            game.UpdateGameState();
+            Assert.Equal(State.PlayerWins, game.State);
             Engine.Advance(0.5f);
-            Assert.Equal(Math.Min(game + 1, 2), log.Count(l => l.StartsWith("Google Mobile Ads: interstitial shown")));
+            return log.Count(l => l.StartsWith("Google Mobile Ads: interstitial shown"));
         }
+        Assert.Equal(1, AdsAfterAGame());
+        Assert.Equal(2, AdsAfterAGame());   // the next ad was loaded when the first closed
+        StoreInventory.CompleteMarketPurchase(NoAdsId);
+        Assert.Equal(2, AdsAfterAGame());
     }
 
     [Fact]
