@@ -12,7 +12,6 @@ namespace UnityEngine
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f, farClipPlane = 1000f;
         public float depth;
-        public Color backgroundColor = Color.black;
         public RenderTexture targetTexture;
 
         // The first active, enabled camera tagged MainCamera; else the first active, enabled camera.

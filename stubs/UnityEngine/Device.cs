@@ -18,7 +18,6 @@ namespace UnityEngine
     {
         public static string deviceModel => "Caravan Phone X1";
         public static DeviceType deviceType => DeviceType.Handheld;
-        public static string deviceUniqueIdentifier => AndroidJavaObject.AndroidId;
         public static string operatingSystem => "Android OS 5.1.1 / API-22";
         public static int systemMemorySize => 2048;
         public static string processorType => "ARMv7 VFPv3 NEON";
@@ -40,7 +39,6 @@ namespace UnityEngine
         internal const string AndroidId = "5f2e8c41a9d07b36";
         readonly string cls;
         public AndroidJavaObject(string className, params object[] args) { cls = className; }
-        public string GetClassName() => cls;
 
         static AndroidJavaException Missing(string cls, string member) => new AndroidJavaException("java.lang.NoSuchMethodError: no member " + member + " in " + cls);
 

@@ -58,22 +58,7 @@ namespace UnityEngine
         public static void Label(string text, params GUILayoutOption[] options) { Note("gui label \"" + text + "\""); }
         public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { Label(text, options); }
 
-        public static string TextField(string text, params GUILayoutOption[] options)
-        {
-            Note("gui field \"" + text + "\"");
-            return text;
-        }
 
         public static void Space(float pixels) { }
-        public static void FlexibleSpace() { }
-        public static void BeginHorizontal(params GUILayoutOption[] options) { }
-        public static void EndHorizontal() { }
-        public static void BeginVertical(params GUILayoutOption[] options) { }
-        public static void EndVertical() { }
-
-        public static GUILayoutOption Width(float width) { return new GUILayoutOption(); }
-        public static GUILayoutOption Height(float height) { return new GUILayoutOption(); }
-        public static GUILayoutOption MinHeight(float height) { return new GUILayoutOption(); }
-        public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption(); }
     }
 }

@@ -36,7 +36,6 @@ namespace UnityEngine
 
         public Transform root => parentT == null ? this : parentT.root;
         public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
         public void SetSiblingIndex(int index)
         {
             if (parentT == null) return;
@@ -46,10 +45,7 @@ namespace UnityEngine
         }
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
-        public Vector3 localPosition { get => lpos; set => lpos = value; }
-        public Quaternion localRotation { get => lrot; set => lrot = value; }
         public Vector3 localScale { get => lscale; set => lscale = value; }
-        public Vector3 localEulerAngles { get => lrot.eulerAngles; set => lrot = Quaternion.Euler(value); }
         public Vector3 position
         {
             get => parentT == null ? lpos : parentT.TransformPoint(lpos);
@@ -78,7 +74,6 @@ namespace UnityEngine
             return Div(Quaternion.Inverse(lrot) * (v - lpos), lscale);
         }
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
         public void Translate(Vector3 t, Space relativeTo = Space.Self) => position += relativeTo == Space.Self ? TransformDirection(t) : t;
         public void Translate(float x, float y, float z, Space relativeTo = Space.Self) => Translate(new Vector3(x, y, z), relativeTo);

@@ -18,7 +18,6 @@ namespace UnityEngine.EventSystems
     {
         readonly EventSystem mEventSystem;
         public BaseEventData(EventSystem eventSystem) { mEventSystem = eventSystem; }
-        public GameObject selectedObject { get { return mEventSystem == null ? null : mEventSystem.currentSelectedGameObject; } }
     }
 
     public class PointerEventData : BaseEventData
