@@ -276,7 +276,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job09_MultiplayerQuickMatchPassesTurnsBetweenTwoPlayers()
+    public void Job09_MultiplayerQuickMatchPassesTurnsAndEndsWithResultsOnBothSides()
     {
         using var w = new World(boot: false);
         Multiplayer(w, "alice", true);
@@ -313,6 +313,20 @@ public class JobTests
         Until(() => (game = Find<CaravanGame>()) != null && game.Opponent.Caravans[2].CardCount == 1);
         Assert.Equal(answer.Definition.Tag, game.Opponent.Caravans[2].GetCards()[0].Definition.Tag);
         Assert.Equal(card.Definition.Tag, game.Player.Caravans[0].GetCards()[0].Definition.Tag);
+
+        game.TurnNo = 6;   // past the opening, alice out of cards: bob's next card ends the match
+        game.UpdateGameState();
+        game.Opponent.Hand.Clear();
+        Engine.Drag(At(ANumber(game.Player)), At(game.Player.Caravans[1]));
+        Assert.True(game.WinResult.activeSelf);
+        Assert.Equal("1", Soomla.KeyValueStorage.GetValue("MPWins"));   // the win is counted and reported
+
+        w.SignInAs("alice");
+        Until(() => Controller.Notifications.PlayButton.gameObject.activeInHierarchy);
+        Engine.Advance(0.3f);
+        Click("Notice Play");
+        Until(() => (game = Find<CaravanGame>()) != null && game.State == State.OpponentWins);
+        Assert.True(game.LoseResult.activeSelf);
     }
 
     [Fact]
