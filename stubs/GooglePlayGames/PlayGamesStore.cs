@@ -61,17 +61,7 @@ namespace GooglePlayGames
         static readonly JsonSerializerOptions sJson = new JsonSerializerOptions {
             IncludeFields = true, WriteIndented = true, Converters = { new JsonStringEnumConverter() } };
 
-        internal static string Root
-        {
-            get
-            {
-                string dir = Environment.GetEnvironmentVariable("CARAVAN_PLAY_GAMES");
-                if (string.IsNullOrEmpty(dir))
-                    dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".caravan", "playgames");
-                Directory.CreateDirectory(dir);
-                return dir;
-            }
-        }
+        internal static string Root => UnityEngine.Application.SettingFolder("CARAVAN_PLAY_GAMES", "playgames");
 
         internal static string PlayerName
         {

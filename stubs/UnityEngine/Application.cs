@@ -30,16 +30,16 @@ namespace UnityEngine
         public static int loadedLevel => Engine.loadedLevel;
         public static string loadedLevelName => Engine.loadedLevelName;
 
-        public static string persistentDataPath
+        public static string persistentDataPath => SettingFolder("CARAVAN_DATA", "data");
+
+        // The folder that a setting names (default: ~/.caravan/<fallback>), made on demand.
+        internal static string SettingFolder(string variable, string fallback)
         {
-            get
-            {
-                string dir = Environment.GetEnvironmentVariable("CARAVAN_DATA");
-                if (string.IsNullOrEmpty(dir))
-                    dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".caravan", "data");
-                Directory.CreateDirectory(dir);
-                return dir;
-            }
+            string dir = Environment.GetEnvironmentVariable(variable);
+            if (string.IsNullOrEmpty(dir))
+                dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".caravan", fallback);
+            Directory.CreateDirectory(dir);
+            return dir;
         }
 
         public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
