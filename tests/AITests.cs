@@ -8,13 +8,6 @@ using Move = CaravanGame.MoveTypes;
 // computer is the game's Opponent; at level 1 its deck holds every number from ace to 10.
 public class AITests
 {
-    static CaravanGame Started()
-    {
-        var game = Table(1);
-        game.State = CaravanGame.GameState.Started;
-        return game;
-    }
-
     [Fact]
     public void TheOpeningPlaysTheCardNearestAnEndOfTheDeckAndRunsItAwayFromThatEnd()
     {

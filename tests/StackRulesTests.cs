@@ -6,13 +6,6 @@ using static World;
 // CaravanStack and CaravanCard: what a caravan takes, and what picture cards do to it.
 public class StackRulesTests
 {
-    static CaravanGame Started()
-    {
-        var game = Table(1);
-        game.State = CaravanGame.GameState.Started;
-        return game;
-    }
-
     [Fact]
     public void TheOpeningOpensEachCaravanWithOneNumberCardAndAFinishedGameTakesNothing()
     {

@@ -73,6 +73,14 @@ public sealed class World : IDisposable
         return game;
     }
 
+    // The table of level 1, past the opening.
+    public static CaravanGame Started()
+    {
+        var game = Table(1);
+        game.State = CaravanGame.GameState.Started;
+        return game;
+    }
+
     // Card codes in short: "7H", "AS", "10D", "KC", "*" (joker), "*alt"; anything with '-' is a full code.
     public static string Code(string s, string deck = "blue")
     {
