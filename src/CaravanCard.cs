@@ -51,7 +51,8 @@ public class CaravanCard : PlayingCard, IDropTarget {
 	
 	public bool CanDrop(DragInfo info){
 		CaravanCard card = info.dragObject.GetComponent<CaravanCard>();
-		if(card == null)
+		// Only cards dragged from a hand may be played; Drop hands them to its CaravanHand.
+		if(card == null || info.fromContainer == null || info.fromContainer.GetComponent<CaravanHand>() == null)
 			return false;
 		// Only a single dragged card may be dropped.
 		if(info.extraDragObjects != null && info.extraDragObjects.Count > 0){

@@ -21,12 +21,6 @@ public class JobTests
         foreach (string name in names) Assert.True(Engine.Click(name), "nothing took a click on " + name);
     }
 
-    static Vector2 At(Component c)
-    {
-        Vector3 p = Camera.main.WorldToScreenPoint(c.transform.position);
-        return new Vector2(p.x, p.y);
-    }
-
     // What the program logs from now on (devices and services report there).
     static List<string> Listen()
     {

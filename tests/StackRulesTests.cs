@@ -191,4 +191,29 @@ public class StackRulesTests
         two.extraDragObjects = new List<GameObject> { hand[0].gameObject };
         Assert.False(mine[1].CanDrop(two));
     }
+
+    [Fact]
+    public void ACaravanDraggedOntoAnotherCaravansCardGoesBackAndTheTurnStays()
+    {
+        using var w = new World();
+        var game = Started();
+        var me = game.Player;
+        var errors = new List<string>();
+        Application.logMessageReceived += (message, stack, type) => { if (type == LogType.Exception) errors.Add(message); };
+        var one = Lay(me.Caravans[0], "5H")[0];
+        var two = Lay(me.Caravans[1], "2C", "3C");
+        var hand = Hand(me, "9D");
+        Assert.True(me.Caravans[1].CanAddToCaravan(one));
+
+        Engine.Drag(At(one), At(two[1]));
+        Assert.Empty(errors);
+        Assert.Same(me.Caravans[0], one.GetComponentInParent<CaravanStack>());
+        Assert.Equal("5:blue-5-hearts", Lane(me.Caravans[0]));
+        Assert.Equal("5:blue-2-clubs,blue-3-clubs", Lane(me.Caravans[1]));
+        Assert.True(game.isUIPlayerCurrent());
+
+        Engine.Drag(At(hand[0]), At(me.Caravans[2]));
+        Assert.Equal("9:blue-9-diamonds", Lane(me.Caravans[2]));
+        Assert.False(game.isUIPlayerCurrent());
+    }
 }

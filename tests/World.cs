@@ -62,6 +62,13 @@ public sealed class World : IDisposable
         }
     }
 
+    // Where a thing stands on the screen, for the engine's mouse.
+    public static Vector2 At(Component c)
+    {
+        Vector3 p = Camera.main.WorldToScreenPoint(c.transform.position);
+        return new Vector2(p.x, p.y);
+    }
+
     // Opens the table for a single-player level through the controller (the campaign's path) and
     // waits for the deal to finish.
     public static CaravanGame Table(int level = 0)
