@@ -16,11 +16,6 @@ public class JobTests
     static readonly string LevelId = StoreProducts.SPLevel_CURRENCY.ItemId, CardsId = StoreProducts.CARD_CURRENCY.ItemId,
         NoAdsId = StoreProducts.NO_ADS_LTVG.ItemId;
 
-    static void Click(params string[] names)
-    {
-        foreach (string name in names) Assert.True(Engine.Click(name), "nothing took a click on " + name);
-    }
-
     // What the program logs from now on (devices and services report there).
     static List<string> Listen()
     {
@@ -35,18 +30,7 @@ public class JobTests
 
     static BuilderCard[] TopRow => Find<DeckBuilder>().AllCardsPos.GetComponentsInChildren<BuilderCard>();
 
-    // Waits for the table's deal and for the cards to land.
-    static CaravanGame Dealt()
-    {
-        CaravanGame game = null;
-        Until(() => (game = Find<CaravanGame>()) != null && game.State == State.Initial && game.Player.Hand.CardCount == 8);
-        Engine.Advance(1);
-        return game;
-    }
-
     static List<CardDef> DeckOf(CaravanPlayer p) => p.Deck.Cards.Concat(p.Hand.GetCards().Select(c => c.Definition)).ToList();
-
-    static CaravanCard ANumber(CaravanPlayer p) => p.Hand.GetCards().First(c => c.Picture == PictureCards.None);
 
     [Fact]
     public void Job01_StartGrantsTheStarterDeckAndOpensTheDeckBuilder()
@@ -261,14 +245,6 @@ public class JobTests
     }
 
     // A player of a match: signs in to Google once per data folder, then opens the multiplayer tab.
-    static void Multiplayer(World w, string player, bool firstTime)
-    {
-        w.SignInAs(player);
-        Click("ShowMenu");
-        if (firstTime) Click("ToggleGoogleLogin");
-        Click("ShowPlay", "TabPressed 1");
-    }
-
     [Fact]
     public void Job09_MultiplayerQuickMatchPassesTurnsAndEndsWithResultsOnBothSides()
     {

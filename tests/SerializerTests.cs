@@ -126,4 +126,60 @@ public class SerializerTests
         Assert.Equal(10, game.TurnNo);
         Assert.True(game.isUIPlayerCurrent());
     }
+
+    // Two players of one match in one process. The one who waits keeps the match on its table while
+    // the other's move comes in, as two running hosts do: the move is made once, the match file is put
+    // back to before the waiting side's own move, that move is made again, and the file of the other's
+    // move is written over it.
+    [Fact]
+    public void BothPlayersAgreeOnHandsAndDecksAfterTheOpeningsLastMoveAndTheNext()
+    {
+        using var w = new World(boot: false);
+        Multiplayer(w, "alice", true);
+        Click("StartQuickMatch");
+        Until(() => Find<CaravanGame>() != null && Find<CaravanGame>().State == State.WaitingForPlayer);
+        Multiplayer(w, "bob", true);
+        Click("StartQuickMatch");
+        var game = Dealt();
+        string match = Directory.GetFiles(Path.Combine(w.Folder, "playgames", "matches"))[0];
+        var files = new string[8];   // the match file after each move; bob makes the odd ones
+        string Counts(CaravanPlayer p) => p.Hand.CardCount + "/" + p.Deck.Cards.Count;
+        string Move(int move)
+        {
+            if (move < 7) Engine.Drag(At(ANumber(game.Player)), At(game.Player.Caravans[(move - 1) / 2]));
+            else Engine.Drag(At(game.Player.Hand.GetCards()[0]), At(game.DiscardPile));
+            Engine.Advance(1);
+            files[move] = File.ReadAllText(match);
+            return Counts(game.Player) + " " + Counts(game.Opponent);
+        }
+        void Open(string player)
+        {
+            Multiplayer(w, player, false);
+            Click("ShowMatchInbox");
+            Until(() => (game = Find<CaravanGame>()) != null && game.isUIPlayerCurrent() && game.Player.Hand.CardCount > 0);
+            Engine.Advance(1);
+        }
+        void Receive(int move)
+        {
+            File.WriteAllText(match, files[move]);
+            Until(() => game.TurnNo == move && game.isUIPlayerCurrent());
+            Engine.Advance(1);
+        }
+
+        Move(1);
+        for (int move = 2; move <= 5; move++) { Open(move % 2 == 0 ? "alice" : "bob"); Move(move); }
+        Open("alice");
+        string alice = Move(6);
+        File.WriteAllText(match, files[4]);
+        Open("bob");
+        Move(5);
+        Receive(6);
+        Assert.Equal(alice, Counts(game.Opponent) + " " + Counts(game.Player));
+        string bob = Move(7);
+        File.WriteAllText(match, files[5]);
+        Open("alice");
+        Move(6);
+        Receive(7);
+        Assert.Equal(bob, Counts(game.Opponent) + " " + Counts(game.Player));
+    }
 }

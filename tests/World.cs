@@ -62,6 +62,11 @@ public sealed class World : IDisposable
         }
     }
 
+    public static void Click(params string[] names)
+    {
+        foreach (string name in names) Assert.True(Engine.Click(name), "nothing took a click on " + name);
+    }
+
     // Where a thing stands on the screen, for the engine's mouse.
     public static Vector2 At(Component c)
     {
@@ -78,6 +83,24 @@ public sealed class World : IDisposable
         Until(() => (game = Find<CaravanGame>()) != null && game.State == CaravanGame.GameState.Initial
             && game.Player.Hand.CardCount == 8 && game.Opponent.Hand.CardCount == 8);
         return game;
+    }
+
+    // Waits for the table's deal and for the cards to land.
+    public static CaravanGame Dealt()
+    {
+        CaravanGame game = null;
+        Until(() => (game = Find<CaravanGame>()) != null && game.State == CaravanGame.GameState.Initial && game.Player.Hand.CardCount == 8);
+        Engine.Advance(1);
+        return game;
+    }
+
+    // Signs in as a Play Games player and opens the Play dialog's multiplayer tab.
+    public static void Multiplayer(World w, string player, bool firstTime)
+    {
+        w.SignInAs(player);
+        Click("ShowMenu");
+        if (firstTime) Click("ToggleGoogleLogin");
+        Click("ShowPlay", "TabPressed 1");
     }
 
     // The table of level 1, past the opening.
@@ -123,6 +146,8 @@ public sealed class World : IDisposable
         Engine.Frame();
         return list.ToArray();
     }
+
+    public static CaravanCard ANumber(CaravanPlayer p) => p.Hand.GetCards().First(c => c.Picture == PictureCards.None);
 
     public static string Tags(CaravanCard[] cards) => string.Join(",", cards.Select(c => c.Definition.Tag));
 

@@ -199,10 +199,6 @@ public class GameSerializer : UnityEngine.MonoBehaviour {
 		var game = LoadStream(stream);
 		Game.OpponentCards = null;
 		if (myTurn) {
-			if (Game.State == CaravanGame.GameState.Initial && game.State == CaravanGame.GameState.Started) {
-				Game.State = CaravanGame.GameState.Started;
-			}
-
 			// When the move carries the sender's deck, that deck is loaded and dealt before the
 			// move is replayed, and the callback keeps that order. The sender's file names itself
 			// Player1, so that ID becomes the opponent's.
