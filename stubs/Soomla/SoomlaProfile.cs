@@ -68,6 +68,7 @@ namespace Soomla.Profile
                 return;
             }
             loggedIn.Add(provider);
+            Debug.Log("Soomla profile: signed in to " + provider);
             ProfileEvents.OnLoginFinished?.Invoke(new UserProfile(provider), false, "");
         }
 
@@ -75,6 +76,7 @@ namespace Soomla.Profile
         {
             ProfileEvents.OnLogoutStarted?.Invoke(provider);
             loggedIn.Remove(provider);
+            Debug.Log("Soomla profile: signed out of " + provider);
             ProfileEvents.OnLogoutFinished?.Invoke(provider);
         }
 

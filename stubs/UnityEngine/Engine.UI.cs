@@ -60,14 +60,16 @@ namespace UnityEngine
             return found != null;
         }
 
-        // The screen as text, one line a thing. "ui:" the active controls and texts in hierarchy
+        // The screen as text, one line a thing. "ui:" the active controls, images and texts in hierarchy
         // order, indented under the listed objects above them, then the OnGUI controls of the last
         // pass; "world:" each active renderer or TextMesh in front of Camera.main and on screen, with
-        // its screen point and material name (a texture in brackets), "(back)" when turned away, or text.
+        // its screen point and material name (a texture in brackets), "(back)" when turned away, or text;
+        // "sound:" each AudioSource playing, with its clip and volume.
         public static string ScreenText()
         {
             var ui = new StringBuilder();
             var world = new StringBuilder();
+            var sound = new StringBuilder();
             var listed = new HashSet<GameObject>();
             Camera cam = Camera.main;
             foreach (GameObject go in AllObjects())
@@ -84,11 +86,14 @@ namespace UnityEngine
                 }
                 line = cam == null ? null : WorldLine(go, cam);
                 if (line != null) world.Append("  ").AppendLine(line);
+                foreach (AudioSource a in go.GetComponents<AudioSource>())
+                    if (a.enabled && a.isPlaying) sound.Append("  ").AppendLine(go.name + ": " + a.clip.name + " volume " + Num(a.volume));
             }
             foreach (string line in GUILayout.Drawn) ui.Append("  ").AppendLine(line);
             var text = new StringBuilder();
             if (ui.Length > 0) text.AppendLine("ui:").Append(ui);
             if (world.Length > 0) text.AppendLine("world:").Append(world);
+            if (sound.Length > 0) text.AppendLine("sound:").Append(sound);
             return text.ToString();
         }
 
@@ -100,7 +105,8 @@ namespace UnityEngine
             {
                 if (!b.enabled) continue;
                 string off = b is Selectable s && !s.IsInteractable() ? ", disabled" : "";
-                if (b is Canvas) kinds.Add("canvas");
+                if (b is Canvas) kinds.Add("canvas" + (go.GetComponent<CanvasGroup>() is CanvasGroup g && g.enabled && g.alpha < 1 ? " alpha " + Num(g.alpha) : ""));
+                else if (b is Image im) kinds.Add("image" + (im.sprite != null && im.sprite.name != "" ? " " + im.sprite.name : "") + Tint(im.color));
                 else if (b is Button) kinds.Add("button" + off);
                 else if (b is Toggle tg) kinds.Add("toggle " + (tg.isOn ? "on" : "off") + off);
                 else if (b is Slider sl) kinds.Add("slider " + Num(sl.value) + off);
