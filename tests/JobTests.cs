@@ -249,14 +249,7 @@ public class JobTests
     public void Job09_MultiplayerQuickMatchPassesTurnsAndEndsWithResultsOnBothSides()
     {
         using var w = new World(boot: false);
-        Multiplayer(w, "alice", true);
-        Click("StartQuickMatch");
-        Until(() => Find<CaravanGame>() != null && Find<CaravanGame>().State == State.WaitingForPlayer);
-        Assert.True(Find<CaravanGame>().WaitingForOpponent.activeSelf);
-
-        Multiplayer(w, "bob", true);
-        Click("StartQuickMatch");   // joins alice's match
-        var game = Dealt();
+        var game = QuickMatch(w);
         Assert.True(game.IsMultiplayer);
         Assert.Equal("alice", game.OpponentName.text);
         var card = ANumber(game.Player);

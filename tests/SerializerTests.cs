@@ -135,12 +135,7 @@ public class SerializerTests
     public void BothPlayersAgreeOnHandsAndDecksAfterTheOpeningsLastMoveAndTheNext()
     {
         using var w = new World(boot: false);
-        Multiplayer(w, "alice", true);
-        Click("StartQuickMatch");
-        Until(() => Find<CaravanGame>() != null && Find<CaravanGame>().State == State.WaitingForPlayer);
-        Multiplayer(w, "bob", true);
-        Click("StartQuickMatch");
-        var game = Dealt();
+        var game = QuickMatch(w);
         string match = Directory.GetFiles(Path.Combine(w.Folder, "playgames", "matches"))[0];
         var files = new string[8];   // the match file after each move; bob makes the odd ones
         string Counts(CaravanPlayer p) => p.Hand.CardCount + "/" + p.Deck.Cards.Count;

@@ -103,6 +103,18 @@ public sealed class World : IDisposable
         Click("ShowPlay", "TabPressed 1");
     }
 
+    // A quick match opened by alice and joined by bob: bob's table once dealt.
+    public static CaravanGame QuickMatch(World w)
+    {
+        Multiplayer(w, "alice", true);
+        Click("StartQuickMatch");
+        Until(() => Find<CaravanGame>() != null && Find<CaravanGame>().State == CaravanGame.GameState.WaitingForPlayer);
+        Assert.True(Find<CaravanGame>().WaitingForOpponent.activeSelf);
+        Multiplayer(w, "bob", true);
+        Click("StartQuickMatch");   // joins alice's match
+        return Dealt();
+    }
+
     // The table of level 1, past the opening.
     public static CaravanGame Started()
     {
