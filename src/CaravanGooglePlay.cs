@@ -167,9 +167,9 @@ public class CaravanGooglePlay : MonoBehaviour
             StartCoroutine(
                 LoadOpponentPic(mIncomingInvitation.Inviter.Player,
                     (Texture2D image) => {
-                        // Sprite creation assumes the loaded image is non-null; LoadOpponentPic
-                        // can pass null after its retries run out.
-                        imageLoaded(Sprite.Create(image, new Rect(0, 0, image.width, image.height), new Vector2(.5f, .5f)));	// pivot in center
+                        // LoadOpponentPic can pass null after its retries run out; the notice then
+                        // keeps its placeholder.
+                        imageLoaded(image == null ? null : Sprite.Create(image, new Rect(0, 0, image.width, image.height), new Vector2(.5f, .5f)));	// pivot in center
                     }
                 )
             );
@@ -183,7 +183,7 @@ public class CaravanGooglePlay : MonoBehaviour
             StartCoroutine(
                 LoadOpponentPic(GetOpponent(mIncomingMatch).Player,
                     (Texture2D image) => {
-                        imageLoaded(Sprite.Create(image, new Rect(0, 0, image.width, image.height), new Vector2(.5f, .5f)));	// pivot in center
+                        imageLoaded(image == null ? null : Sprite.Create(image, new Rect(0, 0, image.width, image.height), new Vector2(.5f, .5f)));	// pivot in center
                     }
                 )
             );
@@ -818,8 +818,9 @@ public class CaravanGooglePlay : MonoBehaviour
 
         if (userHasTurn)
         {
-            string whoIsNext = null;
             // It's best practice to specify whoIsNext so that the next player can be sent a notification
+            Participant opponent = GetOpponent(mCurrentMatch);
+            string whoIsNext = opponent == null ? null : opponent.ParticipantId;
 
             PlayGamesPlatform.Instance.TurnBased.LeaveDuringTurn(mCurrentMatch, whoIsNext, (success) => {
                 if (!success)

@@ -195,7 +195,7 @@ public class CaravanSoomla : MonoBehaviour
     {
         GameController.Instance.PlayServices.SignOut();
         mLoggedInGoogle = false;
-        if(GoogleLoginToggle.isOn)
+        if(GoogleLoginToggle != null && GoogleLoginToggle.isOn)
         {
             mLoginToggleEnabled = false;
             GoogleLoginToggle.isOn = false;

@@ -195,9 +195,8 @@ public class DeckBuilder : MonoBehaviour
     public void SelectRandom()
     {
         this.SelectNone();
-        // Picks between 30 and all cards inclusive. This assumes at least 30 cards, or the loop
-        // below never finishes.
-        int randomSize = Random.Range(30, totalCards + 1);
+        // Picks between 30 and all cards inclusive; with fewer than 30 cards, all of them.
+        int randomSize = Random.Range(Mathf.Min(30, totalCards), totalCards + 1);
 
         int count = 0;
         while (count < randomSize)

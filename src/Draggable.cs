@@ -67,14 +67,13 @@ public class Draggable : MonoBehaviour
         {
             Material material = this.GetComponent<Renderer>().material;
             this.originalColor = material.color;
-            // The first change tints the original colour; later calls, while already changed, set
-            // the raw colour without the tint.
+            // The first change keeps the original colour; every change tints it.
             material.color = this.originalColor * color;
             this.colorChanged = true;
         }
         else
         {
-            this.GetComponent<Renderer>().material.color = color;
+            this.GetComponent<Renderer>().material.color = this.originalColor * color;
         }
     }
 
@@ -261,8 +260,8 @@ public class Draggable : MonoBehaviour
                 this.dragParent.transform.position = this.originalPosition;
                 if (this.dragInfo.fromContainer != null)
                 {
-                    // On cancel the objects go back under fromContainer; dragParent is then
-                    // destroyed in either case.
+                    // On cancel the objects go back under fromContainer, or to the root when
+                    // they had no parent; dragParent is then destroyed in either case.
                     this.transform.parent = this.dragInfo.fromContainer.transform;
                     if (dragInfo.extraDragObjects != null)
                     {
@@ -272,6 +271,10 @@ public class Draggable : MonoBehaviour
                         }
 
                     }
+                }
+                else
+                {
+                    this.transform.parent = null;
                 }
                 if (this.dragContainer != null)
                 {

@@ -532,6 +532,9 @@ public class GameController : MonoBehaviour
                 PlayCanvas.gameObject.SetActive(false);
                 SocialButtonsCanvas.gameObject.SetActive(false);
                 break;
+            case Dialogs.Error:
+                ErrorCanvas.gameObject.SetActive(false);
+                break;
         }
 
         if (showOverlay)
@@ -707,7 +710,9 @@ public class GameController : MonoBehaviour
     public void HideCardAnimation ()
     {
         NewCardCanvas.gameObject.SetActive(false);
-        StopCoroutine(mNewCardAnimationRoutine);
+        if (mNewCardAnimationRoutine != null)
+            StopCoroutine(mNewCardAnimationRoutine);
+        NewCard.transform.rotation = Quaternion.Euler(0, 0, 0);
     }
 
     public int Level { get { return Soomla.Store.StoreInventory.GetItemBalance(StoreProducts.SPLevel_CURRENCY.ItemId); } }

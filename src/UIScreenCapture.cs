@@ -63,7 +63,9 @@ public class UIScreenCapture : MonoBehaviour
 			RenderTexture.active = null; 
 			Destroy(rt); 
 
-			callback(screenShot.EncodeToPNG());
+			byte[] pngData = screenShot.EncodeToPNG();
+			Destroy(screenShot);
+			callback(pngData);
 		}
 	} 
 }

@@ -73,6 +73,11 @@ public class JobTests
         Assert.True(cam.transform.position.x > 9);
         Engine.Pinch(-100);   // fingers together: zoom out
         Assert.Equal(5f, cam.orthographicSize, 2);
+
+        DeckBuilder.mAllCards.RemoveRange(20, 34);   // fewer than 30 cards: Random takes them all
+        builder.RefreshDeckBuilder();
+        Click("SelectRandom");
+        Assert.Equal(20, DeckBuilder.mSelectedCards.Count);
     }
 
     [Fact]
@@ -308,6 +313,11 @@ public class JobTests
         Assert.False(soomla.GoogleLoginToggle.isOn || soomla.LoggedInGoogle);
         Assert.Equal(0, PlayerPrefs.GetInt("GoogleSignedIn", 1));
         Assert.False(SoomlaProfile.IsLoggedIn(Provider.TWITTER) || soomla.TwitterLoginToggle.isOn);
+        Click("ToggleGoogleLogin");
+        soomla.GoogleLoginToggle = null;   // a scene without the toggle still signs out
+        soomla.LogoutGoogle();
+        Assert.False(soomla.LoggedInGoogle);
+        Assert.Equal(0, PlayerPrefs.GetInt("GoogleSignedIn", 1));
 
         Assert.False(Engine.Click("ShareGameScreen TWITTER"));   // the dropdown is closed
         Click("SocialDropdown", "ShareGameScreen TWITTER");   // signs in again to share
@@ -370,6 +380,10 @@ public class JobTests
         Assert.Contains("subject=Caravan%20Error%20Report", mail);
         Assert.Contains("the%20test%27s%20fault", mail);
         Assert.True(Engine.QuitRequested);
+        Engine.PressKey(KeyCode.Escape);   // the dialog closes
+        Engine.Frame();
+        Assert.Equal(Dialogs.None, Controller.DialogShown);
+        Assert.False(Controller.ErrorCanvas.gameObject.activeSelf);
     }
 
     [Fact]

@@ -215,5 +215,10 @@ public class StackRulesTests
         Engine.Drag(At(hand[0]), At(me.Caravans[2]));
         Assert.Equal("9:blue-9-diamonds", Lane(me.Caravans[2]));
         Assert.False(game.isUIPlayerCurrent());
+
+        hand[0].transform.parent = null;   // with no parent, let go where nothing takes it: it stays
+        Engine.Drag(At(hand[0]), new Vector2(1200, 60));
+        Engine.Frame();
+        Assert.True(hand[0] != null && hand[0].transform.parent == null);
     }
 }
