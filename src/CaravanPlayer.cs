@@ -874,9 +874,9 @@ public class CaravanPlayer : MonoBehaviour
                         }
                     }
                     // An ace of the candidate's suit in our own stacks is used as the joker
-                    // target. potentialSuited counts that ace as well, so the >= 1 test always
-                    // holds once an ace is found.
-                    if (potentialTargetsAces.Count > 0 && potentialSuited >= 1)
+                    // target when it is our only card of that suit (potentialSuited counts the
+                    // ace as well).
+                    if (potentialTargetsAces.Count > 0 && potentialSuited == 1)
                     {
                         targetCard = potentialTargetsAces[0];
                         return joker;
@@ -1002,13 +1002,7 @@ public class CaravanPlayer : MonoBehaviour
                             {
                                 personalPotentialTargetsAces.Add(c);
                             }
-                            // personalSuited only starts counting once an ace target has been seen
-                            // earlier in this scan, so its value depends on the order of cards in
-                            // our stacks.
-                            if (personalPotentialTargetsAces.Count > 0 || potentialTargetsAces.Count > 0)
-                            {
-                                if (c.Suit.Equals(card.Suit)) personalSuited++;
-                            }
+                            if (c.Suit.Equals(card.Suit)) personalSuited++;
                         }
                     }
                     // The candidate's ace in our own stacks must be the only other card of that
@@ -1531,7 +1525,7 @@ public class CaravanPlayer : MonoBehaviour
                     {
                         if (j <= 24)
                             this.skipThroughDeck(decks[i], 1);
-                        else if (j > 24 && j <= 33)
+                        else if (j > 24 && j <= 32)
                         {
                             if (j % 4 == companion1 || j % 4 == companion2)
                                 this.addFromDeck(cards, decks[i], 1);

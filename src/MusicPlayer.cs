@@ -50,13 +50,13 @@ public class MusicPlayer : MonoBehaviour {
 		}
 	}
 	/// <summary>
-	/// Plays nothing if the clip list is empty when the coroutine starts; with loop set, the list
-	/// replays forever, reshuffled each pass when shuffle is on.
+	/// Plays nothing if the clip list is empty when the coroutine starts; the list plays once, and
+	/// with loop set it replays forever, reshuffled each pass when shuffle is on.
 	/// </summary>
 	IEnumerator PlayAudioList(){
 		AudioSource audioSrc = GetComponent<AudioSource>();
 		if(audioClips.Count != 0){
-			while(loop){
+			do{
 				if(shuffle){
 					Shuffle(audioClips);
 				}
@@ -66,7 +66,7 @@ public class MusicPlayer : MonoBehaviour {
 					// Waits one second past the clip length so there is a short gap between songs.
 					yield return new WaitForSeconds(song.length + 1);
 				}
-			}
+			}while(loop);
 		}
 	}
 	

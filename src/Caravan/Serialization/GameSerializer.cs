@@ -186,9 +186,12 @@ public class GameSerializer : UnityEngine.MonoBehaviour {
 		// references.
 		settings.XmlResolver = null;
 		XmlReader reader = XmlReader.Create(tempStream, settings);
-		var game = serializer.Deserialize(reader) as SGame;
-		tempStream.Close();
-		return game;
+		try {
+			return serializer.Deserialize(reader) as SGame;
+		} finally {
+			reader.Close();
+			tempStream.Close();
+		}
 	}
 
 	/// <summary>
