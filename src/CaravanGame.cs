@@ -144,7 +144,7 @@ public class CaravanGame : MonoBehaviour
 		else if (State == GameState.Started)
 		{
 			int playerWins = 0;
-			int oppenentWins = 0;
+			int opponentWins = 0;
 			int completed = 0;
 			for (int i=0; i<3; i++)
 			{
@@ -170,7 +170,7 @@ public class CaravanGame : MonoBehaviour
 					}
 					else if (co.isSold() && (!cp.isSold() || co.Score > cp.Score))
 					{
-						oppenentWins++;
+						opponentWins++;
 						co.ScoreText.fontSize = 28;
 					}
 				}
@@ -189,7 +189,7 @@ public class CaravanGame : MonoBehaviour
 					GameController.Instance.PlayServices.FinishMatch(this);
 				GameController.Instance.GameOver();
 			}
-			else if (completed == 3 && oppenentWins >= 2)
+			else if (completed == 3 && opponentWins >= 2)
 			{
 				State = GameState.OpponentWins;
 				GameController.Instance.PlayLose();
@@ -281,9 +281,9 @@ public class CaravanGame : MonoBehaviour
 			// once, so it cannot act on it as its own turn.
 			if (isNew)
 			{
-				MemoryStream mem2 = new MemoryStream();
-				GameSerializer.CreateMultiplayerGame(mem2);
-				data = mem2.ToArray();
+				MemoryStream stream = new MemoryStream();
+				GameSerializer.CreateMultiplayerGame(stream);
+				data = stream.ToArray();
 				games.FinishTurn(data);
 			}
 			

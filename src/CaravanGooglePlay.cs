@@ -348,10 +348,10 @@ public class CaravanGooglePlay : MonoBehaviour
             
             // Same match id as the one in play means it's continued in place; this must be read
             // before mCurrentMatch is replaced.
-            bool rematch = mCurrentMatch != null && mCurrentMatch.MatchId == match.MatchId;
+            bool isCurrent = mCurrentMatch != null && mCurrentMatch.MatchId == match.MatchId;
             mCurrentMatch = match;
 
-            GameController.Instance.LoadGame(match, rematch);
+            GameController.Instance.LoadGame(match, isCurrent);
         }
         else
         {

@@ -137,8 +137,8 @@ public class CaravanPlayer : MonoBehaviour
 
         // Hand extremes among number cards only; null when the hand has none. Computed before
         // sorting, so they do not depend on numberCards order.
-        CaravanCard cardToPlay = GetHighestCard();
-        CaravanCard secondCard = GetLowestCard();
+        CaravanCard highestCard = GetHighestCard();
+        CaravanCard lowestCard = GetLowestCard();
 
         // Separate numbers from picture cards
         foreach (var card in cardsInHand)
@@ -205,7 +205,7 @@ public class CaravanPlayer : MonoBehaviour
                     // A stack opened with the hand's highest card is marked descending, anything
                     // else ascending. The comparison is by Number, so any card equal in number to
                     // the highest also counts.
-                    caravan.m_AIDirection = (numberCards[0].Number == cardToPlay.Number ? StackDirection.Descending : StackDirection.Ascending);
+                    caravan.m_AIDirection = (numberCards[0].Number == highestCard.Number ? StackDirection.Descending : StackDirection.Ascending);
                     return;
                 }
             }
@@ -279,10 +279,10 @@ public class CaravanPlayer : MonoBehaviour
                     CaravanCard targetCard;
                     // Aim for more than the opponent's score in this lane, clamped by TestForWin
                     // to 21..26.
-                    var cardToPlay2 = TestForWin(Caravans[targetStack], Game.GetOtherPlayer(this).Caravans[targetStack].Score, numberCards, jackCard, kingCard, jokerCard, out targetCard);
-                    if (cardToPlay2 != null)
+                    var cardToPlay = TestForWin(Caravans[targetStack], Game.GetOtherPlayer(this).Caravans[targetStack].Score, numberCards, jackCard, kingCard, jokerCard, out targetCard);
+                    if (cardToPlay != null)
                     {
-                        Hand.PlayCard(Caravans[targetStack], targetCard, cardToPlay2);
+                        Hand.PlayCard(Caravans[targetStack], targetCard, cardToPlay);
                         return;
                     }
                 }
@@ -296,10 +296,10 @@ public class CaravanPlayer : MonoBehaviour
                     if (Caravans[i].WinLoseStatus == 0)
                     {
                         CaravanCard targetCard;
-                        var cardToPlay2 = TestForWin(Game.GetOtherPlayer(this).Caravans[i], Caravans[i].Score - 1, new List<CaravanCard>(), jackCard, kingCard, jokerCard, out targetCard);
-                        if (cardToPlay2 != null)
+                        var cardToPlay = TestForWin(Game.GetOtherPlayer(this).Caravans[i], Caravans[i].Score - 1, new List<CaravanCard>(), jackCard, kingCard, jokerCard, out targetCard);
+                        if (cardToPlay != null)
                         {
-                            Hand.PlayCard(Game.GetOtherPlayer(this).Caravans[i], targetCard, cardToPlay2);
+                            Hand.PlayCard(Game.GetOtherPlayer(this).Caravans[i], targetCard, cardToPlay);
                             return;
                         }
                     }
@@ -314,10 +314,10 @@ public class CaravanPlayer : MonoBehaviour
                     if (Caravans[i].WinLoseStatus == -1)
                     {
                         CaravanCard targetCard;
-                        var cardToPlay2 = TestForBlock(Game.GetOtherPlayer(this).Caravans[i], Caravans[i].Score, jackCard, kingCard, jokerCard, out targetCard);
-                        if (cardToPlay2 != null)
+                        var cardToPlay = TestForBlock(Game.GetOtherPlayer(this).Caravans[i], Caravans[i].Score, jackCard, kingCard, jokerCard, out targetCard);
+                        if (cardToPlay != null)
                         {
-                            Hand.PlayCard(Game.GetOtherPlayer(this).Caravans[i], targetCard, cardToPlay2);
+                            Hand.PlayCard(Game.GetOtherPlayer(this).Caravans[i], targetCard, cardToPlay);
                             return;
                         }
                     }
@@ -328,10 +328,10 @@ public class CaravanPlayer : MonoBehaviour
                     if (Caravans[i].WinLoseStatus == 0 && Game.GetOtherPlayer(this).Caravans[i].Score > 10 && Game.GetOtherPlayer(this).Caravans[i].Score < 27)
                     {
                         CaravanCard targetCard;
-                        var cardToPlay2 = TestForBlock(Game.GetOtherPlayer(this).Caravans[i], Caravans[i].Score, jackCard, kingCard, jokerCard, out targetCard);
-                        if (cardToPlay2 != null)
+                        var cardToPlay = TestForBlock(Game.GetOtherPlayer(this).Caravans[i], Caravans[i].Score, jackCard, kingCard, jokerCard, out targetCard);
+                        if (cardToPlay != null)
                         {
-                            Hand.PlayCard(Game.GetOtherPlayer(this).Caravans[i], targetCard, cardToPlay2);
+                            Hand.PlayCard(Game.GetOtherPlayer(this).Caravans[i], targetCard, cardToPlay);
                             return;
                         }
                     }
@@ -403,10 +403,10 @@ public class CaravanPlayer : MonoBehaviour
                         CaravanCard targetCard;
                         // Busted own stacks are pulled back into 22..26 with joker or jack before
                         // anything else with face cards.
-                        var cardToPlay2 = Unburden(caravan, 21, jackCard, jokerCard, out targetCard);
-                        if (cardToPlay2 != null)
+                        var cardToPlay = Unburden(caravan, 21, jackCard, jokerCard, out targetCard);
+                        if (cardToPlay != null)
                         {
-                            Hand.PlayCard(caravan, targetCard, cardToPlay2);
+                            Hand.PlayCard(caravan, targetCard, cardToPlay);
                             return;
                         }
                     }
@@ -764,10 +764,10 @@ public class CaravanPlayer : MonoBehaviour
             // cap at 26 so they find nothing on a stack already over 26.
             if (joker != null || jack != null)
             {
-                var card0 = Unburden(caravan, target, jack, joker, out targetCard);
-                if (card0 != null)
+                var unburdenCard = Unburden(caravan, target, jack, joker, out targetCard);
+                if (unburdenCard != null)
                 {
-                    return card0;
+                    return unburdenCard;
                 }
                 return null;
             }

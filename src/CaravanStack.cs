@@ -221,15 +221,15 @@ public partial class CaravanStack : MonoBehaviour, IDropTarget, IDragContainer
         // along -z, so later ones draw on top. With 2 children and a spacing of 0.35, x is 0.7 and
         // z is -0.03.
         Vector3 position = new Vector3((float)(childCount * HorizontalSpacing), 0f, (float)(-(childCount + 1) * 0.01f));
-        Quaternion quaternion2 = stackCard.transform.rotation * Quaternion.AngleAxis(Random.Range(-1f, 1f), Vector3.forward);
+        Quaternion cardRotation = stackCard.transform.rotation * Quaternion.AngleAxis(Random.Range(-1f, 1f), Vector3.forward);
         if (isLoading || flyTime == 0.0f)
         {
             card.transform.position = stackCard.transform.TransformPoint(position);
-            card.transform.rotation = quaternion2;
+            card.transform.rotation = cardRotation;
         }
         else
         {
-            card.SetFlyTarget(stackCard.transform.TransformPoint(position), quaternion2, stackCard.transform.localScale, new Vector3(0f, 0f, -1f), Quaternion.identity, flyTime);
+            card.SetFlyTarget(stackCard.transform.TransformPoint(position), cardRotation, stackCard.transform.localScale, new Vector3(0f, 0f, -1f), Quaternion.identity, flyTime);
         }
         switch (card.Picture)
         {
@@ -331,10 +331,10 @@ public partial class CaravanStack : MonoBehaviour, IDropTarget, IDragContainer
         // sit under their number card, not here.
         foreach (Transform child in transform)
         {
-            CaravanCard component = child.GetComponent<CaravanCard>();
-            if (component != null)
+            CaravanCard card = child.GetComponent<CaravanCard>();
+            if (card != null)
             {
-                list.Add(component);
+                list.Add(card);
             }
         }
         return list.ToArray();
@@ -415,11 +415,11 @@ public partial class CaravanStack : MonoBehaviour, IDropTarget, IDragContainer
 
     public bool CanDrop(DragInfo info)
     {
-        CaravanCard component = info.dragObject.GetComponent<CaravanCard>();
+        CaravanCard card = info.dragObject.GetComponent<CaravanCard>();
         // Drops are only allowed for the UI player, with a card dragged from a CaravanHand.
-        if (((component != null) && Player.IsUIPlayer) && (info.fromContainer != null) && (info.fromContainer.GetComponent<CaravanHand>() != null))
+        if (((card != null) && Player.IsUIPlayer) && (info.fromContainer != null) && (info.fromContainer.GetComponent<CaravanHand>() != null))
         {
-            return this.CanAddToCaravan(component);
+            return this.CanAddToCaravan(card);
         }
         return false;
     }

@@ -18,9 +18,9 @@ public class CardBin : MonoBehaviour, IDropTarget
         Destroy(info.dragObject);
         if (info.extraDragObjects != null)
         {
-            foreach (GameObject obj2 in info.extraDragObjects)
+            foreach (GameObject extraDragObject in info.extraDragObjects)
             {
-                Destroy(obj2);
+                Destroy(extraDragObject);
             }
         }
     }

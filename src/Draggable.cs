@@ -289,9 +289,9 @@ public class Draggable : MonoBehaviour
 
     bool isDragChild(Transform t)
     {
-        for (Transform transform = t.parent; transform != null; transform = transform.parent)
+        for (Transform ancestor = t.parent; ancestor != null; ancestor = ancestor.parent)
         {
-            if (transform == this.dragParent.transform)
+            if (ancestor == this.dragParent.transform)
             {
                 return (true);
             }

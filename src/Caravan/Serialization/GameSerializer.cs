@@ -162,14 +162,14 @@ public class GameSerializer : UnityEngine.MonoBehaviour {
 			cc.Card = card.Definition.Tag;
 			cards.Add(cc);
 
-			CaravanCard[] cards2 = card.GetCards();
+			CaravanCard[] attachedCards = card.GetCards();
 			// PictureCards stays null when no card is attached, so the element is left out;
 			// LoadCaravan checks for null.
-			if (0 < cards2.Length) {
+			if (0 < attachedCards.Length) {
 				var photoCards = new List<SCard>();
-				foreach(var card2 in cards2) {
+				foreach(var attachedCard in attachedCards) {
 					var pc = new SCard();
-					pc.Tag = card2.Definition.Tag;
+					pc.Tag = attachedCard.Definition.Tag;
 					photoCards.Add(pc);
 				}
 				cc.PictureCards = photoCards.ToArray();
