@@ -35,16 +35,16 @@ public class CaravanCard : PlayingCard, IDropTarget {
 		// Picture cards attach to a card; number cards are added to the stack.
 		if(card.Picture != PictureCards.None){ // playing a picture card
 			if(Picture == PictureCards.None){
-				(info.fromContainer.GetComponent<CaravanHand>() as CaravanHand).PlayCard(ourStack, this, card, 0);
+				info.fromContainer.GetComponent<CaravanHand>().PlayCard(ourStack, this, card, 0);
 			}
 			else{
 				// Dropping onto an attached picture card targets the number card it hangs under.
 				CaravanCard ourCard = transform.parent.GetComponent<CaravanCard>();
-				(info.fromContainer.GetComponent<CaravanHand>() as CaravanHand).PlayCard(ourStack, ourCard, card, 0);
+				info.fromContainer.GetComponent<CaravanHand>().PlayCard(ourStack, ourCard, card, 0);
 			}
 		}
 		else{ //playing a number card
-			(info.fromContainer.GetComponent<CaravanHand>() as CaravanHand).PlayCard(ourStack, card, 0);
+			info.fromContainer.GetComponent<CaravanHand>().PlayCard(ourStack, card, 0);
 		}
 		
 	}

@@ -220,7 +220,7 @@ public partial class CaravanStack : MonoBehaviour, IDropTarget, IDragContainer
         // Each attached picture card is offset sideways by HorizontalSpacing and moved 0.01 nearer
         // along -z, so later ones draw on top. With 2 children and a spacing of 0.35, x is 0.7 and
         // z is -0.03.
-        Vector3 position = new Vector3((float)(childCount * HorizontalSpacing), 0f, (float)(-(childCount + 1) * 0.01f));
+        Vector3 position = new Vector3(childCount * HorizontalSpacing, 0f, -(childCount + 1) * 0.01f);
         Quaternion cardRotation = stackCard.transform.rotation * Quaternion.AngleAxis(Random.Range(-1f, 1f), Vector3.forward);
         if (isLoading || flyTime == 0.0f)
         {

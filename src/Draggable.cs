@@ -130,7 +130,7 @@ public class Draggable : MonoBehaviour
         if (this.canDrag())
         {
             this.dropTarget = null;
-            this.nextCheck = Time.time + 1.0f / (float)this.ChecksPerSecond;
+            this.nextCheck = Time.time + 1.0f / this.ChecksPerSecond;
             isDragging = true;
             Draggable.isDragOperation = true;
             this.dragInfo = new DragInfo();
@@ -208,7 +208,7 @@ public class Draggable : MonoBehaviour
             // every frame.
             if (this.ChangeColorOnDropTarget && (Time.time >= this.nextCheck))
             {
-                this.nextCheck = Time.time + 1.0f / (float)this.ChecksPerSecond;
+                this.nextCheck = Time.time + 1.0f / this.ChecksPerSecond;
                 this.findDropTarget();
             }
 

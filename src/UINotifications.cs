@@ -204,7 +204,7 @@ public class UINotifications : MonoBehaviour
 			// Each listed button takes 15% of the width from the right, in array order. With two
 			// buttons the message ends at 0.7, and the buttons span 0.7–0.85 and 0.85–1.0. A
 			// button whose field is unassigned still reserves its space.
-			float minAnchor = 1f - ((float)buttons.Length * 0.15f);
+			float minAnchor = 1f - (buttons.Length * 0.15f);
 			MessageArea.anchorMax = new Vector2(minAnchor, 1);
 
 			for(int i = 0; i < buttons.Length; ++i)

@@ -39,7 +39,7 @@ namespace Caravan.Localization
 			// A missing file for the language falls back to English; if English is also missing,
 			// pFile stays null and loading fails.
 			if (pFile == null)
-				pFile = (TextAsset)Resources.Load<TextAsset>("Localization/" + SystemLanguage.English.ToString());
+				pFile = Resources.Load<TextAsset>("Localization/" + SystemLanguage.English.ToString());
 
 			XElement doc = XElement.Load(XmlReader.Create(new MemoryStream(pFile.bytes)));
 			
