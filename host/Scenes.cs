@@ -1,12 +1,12 @@
 using UnityEngine;
 
-// The game's three scenes, in build order (GameScreens: Splash 0, DeckBuilder 1, Caravan 2).
+// The game's three scenes, in build order: each at its GameScreens value.
 public static partial class Scenes
 {
     public static void Register()
     {
-        Engine.RegisterScene(0, "Splash", Splash);
-        Engine.RegisterScene(1, "DeckBuilder", DeckBuilder);
-        Engine.RegisterScene(2, "Caravan", Table);
+        Engine.RegisterScene((int)GameScreens.Splash, "Splash", Splash);
+        Engine.RegisterScene((int)GameScreens.DeckBuilder, "DeckBuilder", DeckBuilder);
+        Engine.RegisterScene((int)GameScreens.Caravan, "Caravan", Table);
     }
 }

@@ -195,9 +195,9 @@ public class GameController : MonoBehaviour
         // then picks it up here and opens the game scene instead of the deck builder.
         if (mLoadMatch == null)
 		{
-			// The deck builder is only loaded from scene 0, so a later sync does not reload a
+			// The deck builder is only loaded from the splash scene, so a later sync does not reload a
 			// scene.
-			if (Application.loadedLevel == 0) {
+			if (Application.loadedLevel == (int)GameScreens.Splash) {
 				mGameScreen = GameScreens.DeckBuilder;
 				StartCoroutine (LoadLevel (GameScreens.DeckBuilder, false));
 			}
@@ -931,9 +931,9 @@ public class GameController : MonoBehaviour
         {
             if (OverlayCanvas != null)
                 OverlayCanvas.gameObject.SetActive(false);
-            // Scene 0 serves as the loading screen. The yield below lets it appear before the
+            // The splash scene serves as the loading screen. The yield below lets it appear before the
             // target scene loads.
-            Application.LoadLevel(0);
+            Application.LoadLevel((int)GameScreens.Splash);
         }
 
         yield return null;
