@@ -9,7 +9,7 @@ using Xunit;
 using static World;
 using State = CaravanGame.GameState;
 
-// One test for each job of DESIGN.md, run as the program runs: the host's scenes driven by the
+// One test for each job the program offers, run as the program runs: the host's scenes driven by the
 // engine's input (clicks, taps, drags, keys, time), the result read from the game's own objects.
 public class JobTests
 {
@@ -33,7 +33,7 @@ public class JobTests
     static List<CardDef> DeckOf(CaravanPlayer p) => p.Deck.Cards.Concat(p.Hand.GetCards().Select(c => c.Definition)).ToList();
 
     [Fact]
-    public void Job01_StartGrantsTheStarterDeckAndOpensTheDeckBuilder()
+    public void StartGrantsTheStarterDeckAndOpensTheDeckBuilder()
     {
         using var w = new World();
         Assert.Equal("DeckBuilder", Application.loadedLevelName);
@@ -45,7 +45,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job02_DeckBuilderSelectsByTapAndButtonsScrollsAndZooms()
+    public void DeckBuilderSelectsByTapAndButtonsScrollsAndZooms()
     {
         using var w = new World();
         Engine.Advance(2);
@@ -81,7 +81,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job03_PlayNeedsThirtyCardsAndSavesTheSelection()
+    public void PlayNeedsThirtyCardsAndSavesTheSelection()
     {
         using var w = new World();
         Engine.Advance(2);
@@ -102,7 +102,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job04_CampaignLevelsOpenWithTheLevelBalanceAndStart()
+    public void CampaignLevelsOpenWithTheLevelBalanceAndStart()
     {
         using var w = new World();
         Click("Play");
@@ -118,7 +118,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job05_SinglePlayerMatchIsPlayedByDragAndWonForTheNextStage()
+    public void SinglePlayerMatchIsPlayedByDragAndWonForTheNextStage()
     {
         using var w = new World();
         StoreInventory.GiveItem(LevelId, 3);   // stage 1's last level is open
@@ -159,7 +159,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job06_TheComputersDeckIsBuiltAfreshForEachLevelStarted()
+    public void TheComputersDeckIsBuiltAfreshForEachLevelStarted()
     {
         using var w = new World();
         StoreInventory.GiveItem(LevelId, 3);
@@ -184,7 +184,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job07_MenuOpensByButtonAndKeysAndLeadsToSettingsHelpBackAndQuit()
+    public void MenuOpensByButtonAndKeysAndLeadsToSettingsHelpBackAndQuit()
     {
         using var w = new World();
         var log = Listen();
@@ -224,7 +224,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job08_StoreAnswersMarketPurchasesUnpaidAndSellsANewCardForCardCurrency()
+    public void StoreAnswersMarketPurchasesUnpaidAndSellsANewCardForCardCurrency()
     {
         using var w = new World();
         Click("ShowMenu", "ShowStore", "PurchaseItem " + StoreProducts.CARD_PACK_20.ItemId);
@@ -251,7 +251,7 @@ public class JobTests
 
     // A player of a match: signs in to Google once per data folder, then opens the multiplayer tab.
     [Fact]
-    public void Job09_MultiplayerQuickMatchPassesTurnsAndEndsWithResultsOnBothSides()
+    public void MultiplayerQuickMatchPassesTurnsAndEndsWithResultsOnBothSides()
     {
         using var w = new World(boot: false);
         var game = QuickMatch(w);
@@ -298,7 +298,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job10_SignInTogglesAndSharingTheGameScreen()
+    public void SignInTogglesAndSharingTheGameScreen()
     {
         using var w = new World();
         var log = Listen();
@@ -330,7 +330,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job11_AnInvitationNoticeFadesInAndItsYesButtonJoinsTheMatch()
+    public void AnInvitationNoticeFadesInAndItsYesButtonJoinsTheMatch()
     {
         using var w = new World(boot: false);
         Multiplayer(w, "bob", true);
@@ -365,7 +365,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job12_AnExceptionOpensTheErrorDialogAndSendMailsTheReportAndQuits()
+    public void AnExceptionOpensTheErrorDialogAndSendMailsTheReportAndQuits()
     {
         using var w = new World();
         var log = Listen();
@@ -387,7 +387,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job13_F12SavesAScreenshotInTheDataFolder()
+    public void F12SavesAScreenshotInTheDataFolder()
     {
         using var w = new World();
         Engine.PressKey(KeyCode.F12);
@@ -397,7 +397,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job14_MusicPlaysAtTheMusicVolumeAndEffectsAtTheEffectsVolume()
+    public void MusicPlaysAtTheMusicVolumeAndEffectsAtTheEffectsVolume()
     {
         using var w = new World();
         var music = MusicPlayer.Instance.GetComponent<AudioSource>();
@@ -416,7 +416,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job15_AnAdFollowsAGameUnlessNoAdsIsOwned()
+    public void AnAdFollowsAGameUnlessNoAdsIsOwned()
     {
         using var w = new World();
         var log = Listen();
@@ -437,7 +437,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job16_FacebookExampleMenusAnswer()
+    public void FacebookExampleMenusAnswer()
     {
         using var w = new World(boot: false);
         try
