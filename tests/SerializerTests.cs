@@ -141,7 +141,9 @@ public class SerializerTests
         string Counts(CaravanPlayer p) => p.Hand.CardCount + "/" + p.Deck.Cards.Count;
         string Move(int move)
         {
-            if (move < 7) Engine.Drag(At(ANumber(game.Player)), At(game.Player.Caravans[(move - 1) / 2]));
+            // A hand left with picture cards only discards in the opening too, as the rules let it.
+            var number = game.Player.Hand.GetCards().FirstOrDefault(c => c.Picture == PictureCards.None);
+            if (move < 7 && number != null) Engine.Drag(At(number), At(game.Player.Caravans[(move - 1) / 2]));
             else Engine.Drag(At(game.Player.Hand.GetCards()[0]), At(game.DiscardPile));
             Engine.Advance(1);
             files[move] = File.ReadAllText(match);
