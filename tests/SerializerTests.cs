@@ -142,7 +142,7 @@ public class SerializerTests
         string Move(int move)
         {
             // A hand left with picture cards only discards in the opening too, as the rules let it.
-            var number = game.Player.Hand.GetCards().FirstOrDefault(c => c.Picture == PictureCards.None);
+            var number = ANumber(game.Player);
             if (move < 7 && number != null) Engine.Drag(At(number), At(game.Player.Caravans[(move - 1) / 2]));
             else Engine.Drag(At(game.Player.Hand.GetCards()[0]), At(game.DiscardPile));
             Engine.Advance(1);

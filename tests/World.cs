@@ -159,7 +159,7 @@ public sealed class World : IDisposable
         return list.ToArray();
     }
 
-    public static CaravanCard ANumber(CaravanPlayer p) => p.Hand.GetCards().First(c => c.Picture == PictureCards.None);
+    public static CaravanCard ANumber(CaravanPlayer p) => p.Hand.GetCards().FirstOrDefault(c => c.Picture == PictureCards.None);
 
     public static string Tags(CaravanCard[] cards) => string.Join(",", cards.Select(c => c.Definition.Tag));
 
